@@ -55,7 +55,7 @@ namespace ClassicHUD
 
         private float scanTimer;
         private static readonly Color AmmoColor = new Color(0.43137255f, 0.41568628f, 0.4117647f, 1f);
-        private static readonly BindingFlags BF = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+        private static readonly BindingFlags FieldFlags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 
         private void Awake()
         {
@@ -76,14 +76,14 @@ namespace ClassicHUD
 
         private static TMP_Text Field(object o, string name)
         {
-            var fi = o.GetType().GetField(name, BF);
+            var fi = o.GetType().GetField(name, FieldFlags);
             // Returns null when the field is missing or does not hold a TMP_Text.
             return fi != null ? fi.GetValue(o) as TMP_Text : null;
         }
 
         private static bool Flag(object o, string name)
         {
-            var fi = o.GetType().GetField(name, BF);
+            var fi = o.GetType().GetField(name, FieldFlags);
             // Returns false when the field is missing or is not a bool.
             return fi != null && fi.FieldType == typeof(bool) && (bool)fi.GetValue(o);
         }
@@ -116,12 +116,12 @@ namespace ClassicHUD
                 if ((right || left) && comps[c].transform.parent != null)
                     ammoParents.Add(comps[c].transform.parent);
             }
-            var rp = Field(pause, "rightGunAmmo");
-            var lp = Field(pause, "leftGunAmmo");
+            var rightGun = Field(pause, "rightGunAmmo");
+            var leftGun = Field(pause, "leftGunAmmo");
             // The Contains check keeps a text that was already routed by its HUD flags from being
             // listed twice.
-            if (rp != null && rp.gameObject.activeInHierarchy && !ammoR.Contains(rp)) ammoR.Add(rp);
-            if (lp != null && lp.gameObject.activeInHierarchy && !ammoL.Contains(lp)) ammoL.Add(lp);
+            if (rightGun != null && rightGun.gameObject.activeInHierarchy && !ammoR.Contains(rightGun)) ammoR.Add(rightGun);
+            if (leftGun != null && leftGun.gameObject.activeInHierarchy && !ammoL.Contains(leftGun)) ammoL.Add(leftGun);
         }
 
         private void EnsureFont()
@@ -158,11 +158,11 @@ namespace ClassicHUD
             }
 
             // FPS and ping stacked in the top-right corner, one row each.
-            int sl = 0;
-            if (fps != null) Info(fps, sl++, s);
-            // Ping takes row 1 when FPS was drawn and row 0 otherwise, because sl was only
+            int line = 0;
+            if (fps != null) Info(fps, line++, s);
+            // Ping takes row 1 when FPS was drawn and row 0 otherwise, because line was only
             // incremented by the FPS call.
-            if (ping != null) Info(ping, sl, s);
+            if (ping != null) Info(ping, line, s);
             if (health != null)
             {
                 ScaleFont(health, HealthScale);
@@ -234,8 +234,8 @@ namespace ClassicHUD
 
             // Converts reference pixels to canvas units. At 3840x2160 with a canvas scale factor
             // of 2, s is 2 and the size is 9*2/2 = 9 units, which is 18 screen pixels.
-            float po = InfoFontPx * s / cs;
-            if (Mathf.Abs(t.fontSize - po) > 0.01f) t.fontSize = po;
+            float size = InfoFontPx * s / cs;
+            if (Mathf.Abs(t.fontSize - size) > 0.01f) t.fontSize = size;
 
             // Rows are 12.7 reference pixels apart, so row 0 sits at 4 and row 1 at 16.7 from the
             // top.
