@@ -101,7 +101,7 @@ namespace ClassicHUD
             ammoR.Clear();
             ammoParents.Clear();
 
-            // Every HUD component, active or not. Texts are routed by the
+            // Every active HUD component. Texts are routed by the
             // component's own ammo flags; rightGunAmmo/leftGunAmmo are added
             // only while their object is active.
             var comps = UnityEngine.Object.FindObjectsOfType<HUD>();
@@ -174,9 +174,9 @@ namespace ClassicHUD
             foreach (var t in ammoL) ScaleFont(t, AmmoScale);
             foreach (var t in ammoR) ScaleFont(t, AmmoScale);
             foreach (var t in ammoL)
-                Place(t, AmmoLeftX, AmmoLeftY, false, 0.5f, 0.5f, TextAlignmentOptions.Center, 400f, AmmoLeftX, s, AmmoColor);
+                Place(t, AmmoLeftX, AmmoLeftY, false, 0.5f, 0.5f, TextAlignmentOptions.Center, 400f, 200f, s, AmmoColor);
             foreach (var t in ammoR)
-                Place(t, AmmoRightX, AmmoRightY, true, 0.5f, 0.5f, TextAlignmentOptions.Center, 400f, AmmoLeftX, s, AmmoColor);
+                Place(t, AmmoRightX, AmmoRightY, true, 0.5f, 0.5f, TextAlignmentOptions.Center, 400f, 200f, s, AmmoColor);
         }
 
         // -------------------------------------------------------------------- helpers
